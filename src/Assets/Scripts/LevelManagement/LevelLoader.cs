@@ -92,9 +92,9 @@ public class LevelLoader : MonoBehaviour
                 Destroy(trap);
             }
 
-            foreach (GameObject item in GameObject.FindGameObjectsWithTag("Item"))
+            foreach (GameObject itemObject in GameObject.FindGameObjectsWithTag("Item"))
             {
-                Destroy(item);
+                Destroy(itemObject);
             }
 
             foreach (GameObject narrator in GameObject.FindGameObjectsWithTag("Narrator"))
