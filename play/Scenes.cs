@@ -133,7 +133,7 @@ public static class Scenes
         Add<BoxCollider2D>(p, "size", new Vector2(0.8f, 1));
         Add<Animator>(p);
         AudioSource jump = Add<AudioSource>(p), fall = Add<AudioSource>(p), death = Add<AudioSource>(p);
-        Add<PlayerMovement>(p, "acceleration", 9, "deceleration", 9, "topSpeed", 8f, "friction", 0.2f, "jumpForce", 12f, "velocityPower", 0.9f,
+        Add<PlayerMovement>(p, "acceleration", 9, "deceleration", 9, "topSpeed", 12f, "friction", 0.2f, "jumpForce", 12f, "velocityPower", 0.9f,
             "jumpCutMultiplier", 0.5f, "jumpCoyoteTime", 0.1f, "jumpBuffer", 0.1f, "fallGravity", 1.5f, "gravityScale", 1f,
             "groundLayer", (LayerMask)(1 << 6), "inactiveGroundLayer", (LayerMask)(1 << 6), "jumpSound", jump, "fallSound", fall);
         Add<PlayerInteraction>(p, "deathSound", death);

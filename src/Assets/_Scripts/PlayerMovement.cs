@@ -33,6 +33,7 @@ public class PlayerMovement : MonoBehaviour
         ani = GetComponent<Animator>();
         sprite = GetComponent<SpriteRenderer>();
         rb = GetComponent<Rigidbody2D>();
+        follow = GetComponent<Following>();
         if (SceneManager.GetActiveScene().buildIndex == 1)          //in levelEditor the player mustn't move
         {
             rb.bodyType = RigidbodyType2D.Static;
@@ -49,6 +50,7 @@ public class PlayerMovement : MonoBehaviour
     void record(bool jump)
     {
         //simple recording of player's movement...not working
+        follow.recordActivePlayer(Input.GetAxisRaw("Horizontal"), transform.position, jump);
     }
 
     void Update()

@@ -43,6 +43,11 @@ public class Brain : MonoBehaviour
 
     public void changeFollowList()
     {
+        for (int i = 1; i < players.Count; i++)     //each player follows the one before it
+        {
+            players[i].GetComponent<Following>().SetFollowPath(players[i - 1]);
+            players[i - 1].GetComponent<Following>().SetFollowingPlayer(players[i]);
+        }
     }
 
 
@@ -84,6 +89,10 @@ public class Brain : MonoBehaviour
 
                     player.GetComponent<PlayerMovement>().activePlayer = false;
                     player.layer = 6;
+                    foreach (GameObject playerr in players)
+                    {
+                        playerr.GetComponent<Following>().deletePath();
+                    }
                     break;
                 }
                 

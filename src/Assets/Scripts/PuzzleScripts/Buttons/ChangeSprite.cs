@@ -10,7 +10,7 @@ public class ChangeSprite : MonoBehaviour
     
 
     // Start is called before the first frame update
-    void Start()
+    void Awake()
     {
         sprite = GetComponent<SpriteRenderer>();
         oldSprite = sprite.sprite;

@@ -69,7 +69,10 @@ public class Following : MonoBehaviour
 
     void FixedUpdate()
     {
-
+        if (previousPlayer != null && !move.activePlayer && position.Count >= 2)
+        {
+            repeating();
+        }
     }
 
 

@@ -51,7 +51,7 @@ public class Laser : MonoBehaviour
         } 
         else
         {
-            drawRay(laserFirePoint.position, laserFirePoint.transform.up * rayDistance);
+            drawRay(laserFirePoint.position, laserFirePoint.position + laserFirePoint.transform.up * rayDistance);
         }
     }
 

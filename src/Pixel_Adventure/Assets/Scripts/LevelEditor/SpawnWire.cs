@@ -49,7 +49,7 @@ public class SpawnWire : MonoBehaviour
                     connections.Add(connect.transform.parent.parent.gameObject);//fügelespectaneinzu
                 }
             }
-            else
+            else if (connect.transform.parent.parent.gameObject.tag != "Button")
             {
                 connections.Add(connect.transform.parent.parent.gameObject); // fügt hinzu
             }
