@@ -56,6 +56,11 @@ public class Game
             + "],\"poses\":[" + string.Join(",", list.Select(i => "{\"x\":" + i.Split(':')[1].Replace(",", ",\"y\":") + "}")) + "]" + (fields == "" ? "" : "," + fields) + "}");
     }
 
+    public static T Get<T>(string name)
+    {
+        return UnityEngine.GameObject.Find(name).GetComponent<T>();
+    }
+
     // the first number after "NAME ... KEY=(" or "KEY=" on the line of object NAME in the output
     public static float Number(string output, string line, string key)
     {
