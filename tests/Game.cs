@@ -56,6 +56,22 @@ public class Game
             + "],\"poses\":[" + string.Join(",", list.Select(i => "{\"x\":" + i.Split(':')[1].Replace(",", ",\"y\":") + "}")) + "]" + (fields == "" ? "" : "," + fields) + "}");
     }
 
+    // typed commands: the pointer to the world point x, y (camera at its start), a click there, an item placed there in the editor
+    public static string At(float x, float y)
+    {
+        return "mouse " + (960 + 108 * x) + " " + (540 + 108 * y);
+    }
+
+    public static string Click(float x, float y, int button = 0)
+    {
+        return At(x, y) + "\npress Mouse" + button + "\nframes 1\nrelease Mouse" + button + "\nframes 1";
+    }
+
+    public static string Item(int id, float x, float y)
+    {
+        return "click ItemMenu ButtonClicked\nframes 1\nclick Item" + id + " ButtonClicked\n" + Click(x, y);
+    }
+
     public static T Get<T>(string name)
     {
         return UnityEngine.GameObject.Find(name).GetComponent<T>();

@@ -102,4 +102,19 @@ public class GameTests
         Assert.Contains("StartMenu", game.Do("press Escape", "frames 1", "click EscMenu toStartMenu", "frames 1", "show"));
         Assert.DoesNotContain("Main Camera", game.Do("click StartMenu NewGame", "frames 3", "press Escape", "frames 1", "click EscMenu ecapeQuit", "show"));
     }
+
+    [Fact]
+    public void WaitingPlayersWalkAfterTheActiveOneAndGoOnAfterItDies()
+    {
+        Game game = new Game(false);
+        game.Level("L", "0:0,0.5 1:-3,0.5 0:-6,0.5 2:8,0.5");
+        game.Do("click StartMenu NewGame", "frames 3", "axis Horizontal 1", "frames 45", "axis Horizontal 0");
+        Transform second = GameObject.Find("Prisoner(Clone)").transform, third = GameObject.FindGameObjectsWithTag("Player")[2].transform;
+        Assert.True(second.position.x > -1 && third.position.x > -3);
+        game.Do("frames 61");
+        Assert.Equal(8, second.gameObject.layer);
+        float before = third.position.x;
+        game.Do("axis Horizontal 1", "frames 40");
+        Assert.True(third.position.x > before + 0.5);
+    }
 }
