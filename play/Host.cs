@@ -93,7 +93,7 @@ public static class Host
         return GameObject.Find(name) ?? throw new ArgumentException("no active object " + name);
     }
 
-    // a UI button: the first component that has the method gets the call
+    // a UI button: the first component that has the method gets the call, within a frame whose destroys follow
     static void Click(GameObject target, string method, string argument)
     {
         foreach (Component c in target.components)
@@ -104,6 +104,7 @@ public static class Host
                 ParameterInfo[] p = m.GetParameters();
                 object[] args = p.Length == 0 ? null : new[] { p[0].ParameterType == typeof(int) ? int.Parse(argument) : (object)argument };
                 Engine.Call(() => m.Invoke(c, args), c.GetType().Name + "." + method);
+                Engine.DestroyQueued();
                 return;
             }
         }

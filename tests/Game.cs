@@ -64,7 +64,7 @@ public class Game
 
     public static string Click(float x, float y, int button = 0)
     {
-        return At(x, y) + "\npress Mouse" + button + "\nframes 1\nrelease Mouse" + button + "\nframes 1";
+        return At(x, y) + "\nframes 1\npress Mouse" + button + "\nframes 1\nrelease Mouse" + button + "\nframes 1";
     }
 
     public static string Item(int id, float x, float y)

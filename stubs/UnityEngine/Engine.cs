@@ -143,6 +143,18 @@ namespace UnityEngine
 
         static void EndFrame()
         {
+            DestroyQueued();
+            Input.EndFrame();
+            if (pendingScene >= 0)
+            {
+                int scene = pendingScene;
+                pendingScene = -1;
+                LoadScene(scene);
+            }
+        }
+
+        internal static void DestroyQueued()
+        {
             foreach (Object o in destroyQueue.ToList())
             {
                 if (o is GameObject g)
@@ -157,13 +169,6 @@ namespace UnityEngine
                 }
             }
             destroyQueue.Clear();
-            Input.EndFrame();
-            if (pendingScene >= 0)
-            {
-                int scene = pendingScene;
-                pendingScene = -1;
-                LoadScene(scene);
-            }
         }
 
         static void Kill(GameObject g)
