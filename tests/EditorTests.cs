@@ -4,7 +4,7 @@ using Xunit;
 
 public class EditorTests
 {
-    static Game Editor()
+    internal static Game Editor()
     {
         Game game = new Game();
         game.Do("click StartMenu GoToLevelEditor", "frames 1");
