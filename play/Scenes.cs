@@ -128,9 +128,9 @@ public static class Scenes
     // the item prefabs, in itemPrefabs order
     static GameObject Player(string name)
     {
-        GameObject p = Prefab(name, "Player", 6, "sprite", Art(name));
+        GameObject p = Item(name, "Player", name, 0.8f, 1);
+        p.layer = 6;
         Add<Rigidbody2D>(p);
-        Add<BoxCollider2D>(p, "size", new Vector2(0.8f, 1));
         Add<Animator>(p);
         AudioSource jump = Add<AudioSource>(p), fall = Add<AudioSource>(p), death = Add<AudioSource>(p);
         Add<PlayerMovement>(p, "acceleration", 9, "deceleration", 9, "topSpeed", 12f, "friction", 0.2f, "jumpForce", 12f, "velocityPower", 0.9f,
@@ -138,27 +138,21 @@ public static class Scenes
             "groundLayer", (LayerMask)(1 << 6), "inactiveGroundLayer", (LayerMask)(1 << 6), "jumpSound", jump, "fallSound", fall);
         Add<PlayerInteraction>(p, "deathSound", death);
         Add<Following>(p);
-        Add<InteractWithItem>(p);
         return p;
     }
 
     static GameObject Spikes()
     {
-        GameObject spikes = Prefab("Spikes", "Trap", 0, "sprite", Art("Spikes"));
-        Add<BoxCollider2D>(spikes, "size", new Vector2(1, 0.5f));
-        Add<InteractWithItem>(spikes);
-        return spikes;
+        return Item("Spikes", "Trap", "Spikes", 1, 0.5f);
     }
 
     static GameObject Cop()
     {
-        GameObject cop = Prefab("Cop", "Trap", 0, "sprite", Art("Cop"));
+        GameObject cop = Item("Cop", "Trap", "Cop", 0.8f, 1);
         Rigidbody2D rb = Add<Rigidbody2D>(cop);
-        BoxCollider2D box = Add<BoxCollider2D>(cop, "size", new Vector2(0.8f, 1));
         Add<Animator>(cop);
-        Add<InteractWithItem>(cop);
         GameObject groundCheck = Make("GroundCheck", cop.transform, "Untagged", 0, 0.5f, -0.6f);
-        Add<CopPatrol>(cop, "rb", rb, "walkingspeed", 100f, "groundCheck", groundCheck.transform, "groundLayer", (LayerMask)(1 << 6), "coll", box);
+        Add<CopPatrol>(cop, "rb", rb, "walkingspeed", 100f, "groundCheck", groundCheck.transform, "groundLayer", (LayerMask)(1 << 6), "coll", cop.GetComponent<BoxCollider2D>());
         return cop;
     }
 
@@ -173,30 +167,24 @@ public static class Scenes
 
     static GameObject Trashcan()
     {
-        GameObject trashcan = Prefab("Trashcan", "Trashcan", 0, "sprite", Art("Trashcan"));
-        Add<BoxCollider2D>(trashcan);
+        GameObject trashcan = Item("Trashcan", "Trashcan", "Trashcan", 1, 1);
         Add<ChangeSprite>(trashcan, "newSprite", Art("TrashcanFull"));
-        Add<InteractWithItem>(trashcan);
         return trashcan;
     }
 
     static GameObject FinishFlag()
     {
-        GameObject flag = Prefab("FinishFlag", "Finish", 0, "sprite", Art("FinishFlag"));
-        Add<BoxCollider2D>(flag, "size", new Vector2(1, 2));
+        GameObject flag = Item("FinishFlag", "Finish", "FinishFlag", 1, 2);
         Add<Finish>(flag);
-        Add<InteractWithItem>(flag);
         return flag;
     }
 
     static GameObject Door()
     {
-        GameObject door = Prefab("Door", "Item", 0, "sprite", Art("DoorClosed"));
-        Add<BoxCollider2D>(door, "size", new Vector2(1, 2));
+        GameObject door = Item("Door", "Item", "DoorClosed", 1, 2);
         Add<Door>(door);
         Add<ChangeSprite>(door, "newSprite", Art("DoorOpen"));
         Add<Connections>(door);
-        Add<InteractWithItem>(door);
         Joint(Make("connection", door.transform), 1.2f);
         GameObject onOff = Make("OnOff", door.transform, "Untagged", 0, 0, 0, -0.1f);
         Add<SpriteRenderer>(onOff, "sprite", Art("Off"));
@@ -208,11 +196,9 @@ public static class Scenes
 
     static GameObject Button()
     {
-        GameObject button = Prefab("Button", "Button", 0, "sprite", Art("ButtonUp"));
-        Add<BoxCollider2D>(button, "size", new Vector2(1, 0.4f));
+        GameObject button = Item("Button", "Button", "ButtonUp", 1, 0.4f);
         Add<ChangeSprite>(button, "newSprite", Art("ButtonDown"));
         Add<Connections>(button);
-        Add<InteractWithItem>(button);
         GameObject connection = Make("connection", button.transform);
         Joint(connection, 0.5f);
         GameObject wire = Make("connection (1)", connection.transform, "Untagged", 0, 0, 0.5f, -1);
@@ -240,9 +226,7 @@ public static class Scenes
 
     static GameObject MovingPlatform()
     {
-        GameObject root = Prefab("MovingPlatform", "Item", 0);
-        Add<BoxCollider2D>(root, "size", new Vector2(2, 0.5f));
-        Add<InteractWithItem>(root);
+        GameObject root = Item("MovingPlatform", "Item", null, 2, 0.5f);
         GameObject platform = Make("Platform", root.transform, "Untagged", 0, 0, 0, 0.1f);
         Add<SpriteRenderer>(platform, "sprite", Art("Platform"));
         Add<Rigidbody2D>(platform, "bodyType", RigidbodyType2D.Kinematic);
@@ -257,6 +241,15 @@ public static class Scenes
         GameObject joint = Make("Joint", connection.transform, "Joint", 0, 0, y);
         Add<SpriteRenderer>(joint, "sprite", Art("Joint"));
         Add<BoxCollider2D>(joint, "size", new Vector2(0.3f, 0.3f));
+    }
+
+    // an item's root: its sprite, a box of the given size and InteractWithItem, which the editor clicks
+    static GameObject Item(string name, string tag, string sprite, float width, float height)
+    {
+        GameObject item = Prefab(name, tag, 0, "sprite", sprite == null ? null : Art(sprite));
+        Add<BoxCollider2D>(item, "size", new Vector2(width, height));
+        Add<InteractWithItem>(item);
+        return item;
     }
 
     static Sprite Art(string name)
