@@ -88,11 +88,6 @@ namespace UnityEngine
             return parent == null ? g.name : Path(parent.gameObject) + "/" + g.name;
         }
 
-        static IEnumerable<MonoBehaviour> Behaviours(GameObject root, bool activeOnly)
-        {
-            return Walk(root, activeOnly).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
-        }
-
         static bool Live(MonoBehaviour b)
         {
             return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
@@ -272,7 +267,7 @@ namespace UnityEngine
 
         static void Awake(GameObject root)
         {
-            foreach (MonoBehaviour b in Behaviours(root, false))
+            foreach (MonoBehaviour b in Walk(root, false).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
             {
                 if (!b.awoken)
                 {
