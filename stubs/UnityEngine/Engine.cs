@@ -88,6 +88,11 @@ namespace UnityEngine
             return parent == null ? g.name : Path(parent.gameObject) + "/" + g.name;
         }
 
+        static List<MonoBehaviour> Behaviours(IEnumerable<GameObject> objects)
+        {
+            return objects.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+        }
+
         static bool Live(MonoBehaviour b)
         {
             return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy;
@@ -98,8 +103,7 @@ namespace UnityEngine
         {
             frame++;
             Time.time = frame * Time.fixedDeltaTime;
-            List<MonoBehaviour> all = Objects(true).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
-            foreach (MonoBehaviour b in all.Where(b => !b.started))
+            foreach (MonoBehaviour b in Behaviours(Objects(true)).Where(b => !b.started))
             {
                 if (Live(b))
                 {
@@ -127,7 +131,7 @@ namespace UnityEngine
 
         static void Each(string message)
         {
-            foreach (MonoBehaviour b in Objects(true).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+            foreach (MonoBehaviour b in Behaviours(Objects(true)))
             {
                 if (b.started && Live(b))
                 {
@@ -267,7 +271,7 @@ namespace UnityEngine
 
         static void Awake(GameObject root)
         {
-            foreach (MonoBehaviour b in Walk(root, false).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList())
+            foreach (MonoBehaviour b in Behaviours(Walk(root, false)))
             {
                 if (!b.awoken)
                 {

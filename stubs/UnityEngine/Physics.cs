@@ -171,13 +171,14 @@ namespace UnityEngine
                 }
             }
             List<Collider2D> all = Colliders().ToList();
+            HashSet<Collider2D> withBody = all.Where(c => c.GetComponentInParent<Rigidbody2D>() != null).ToHashSet();
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
             {
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider2D a = all[i], b = all[j];
-                    if ((a.GetComponentInParent<Rigidbody2D>() != null || b.GetComponentInParent<Rigidbody2D>() != null)
+                    if ((withBody.Contains(a) || withBody.Contains(b))
                         && !Related(a, b) && Overlap(a.bounds, b.bounds))
                     {
                         now.Add((a, b));
