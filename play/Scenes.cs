@@ -99,6 +99,8 @@ public static class Scenes
     static void Shared(out List<Tilemap> maps, out GameObject background, out Animator transition, out GameObject escMenu)
     {
         maps = new[] { "Background", "Ground", "Foreground" }.Select(n => Add<Tilemap>(Make(n))).ToList();
+        maps[1].gameObject.layer = 6;
+        Add<TilemapCollider2D>(maps[1].gameObject);
         background = Make("BackgroundSprite");
         Add<SpriteRenderer>(background, "sprite", backgrounds[0]);
         background.SetActive(false);

@@ -48,10 +48,11 @@ public class EditorTests
     }
 
     [Fact]
-    public void Mouse1OverAnItemRemovesItAndALaserWithItsParent()
+    public void Mouse1OverAnItemOnGrassRemovesItAndALaserWithItsParent()
     {
         Game game = Editor();
-        game.Do(Game.Item(29, 0, 0), Game.Item(36, 3, 0), Game.Click(0, 0, 1), Game.Click(3, 0, 1));
+        game.Do("click TileMenu ButtonClicked", "frames 1", "click Tile1 ButtonClicked", Game.Click(0.5f, -0.5f), Game.Click(3.5f, -0.5f));
+        game.Do(Game.Item(29, 0, -0.2f), Game.Item(36, 3, -0.2f), Game.Click(0, -0.2f, 1), Game.Click(3, -0.2f, 1));
         Assert.Empty(GameObject.FindGameObjectsWithTag("Trap"));
         Assert.Empty(GameObject.FindGameObjectsWithTag("Item"));
     }
@@ -74,9 +75,10 @@ public class EditorTests
     }
 
     [Fact]
-    public void AWireDraggedOntoAJointConnectsOnceAndNeverToAButtonElsewhereItGoesBack()
+    public void AWireDraggedOntoAJointOverGrassConnectsOnceAndNeverToAButtonElsewhereItGoesBack()
     {
         Game game = Editor();
+        game.Do("click TileMenu ButtonClicked", "frames 1", "click Tile1 ButtonClicked", Game.Click(3.5f, 2.5f), Game.Click(6.5f, -0.5f));
         game.Do(Game.Item(35, 0, 0), Game.Item(35, -3, 0), Game.Item(34, 3, 1), Game.Item(36, 6, 0), "click LevelEditorManager equipCursor");
         string[] drags = { "0,0.5 -3,0.5", "-3,0.5 3,2.2", "3,2.2 3,2.2", "3,2.2 6,-0.6", "6,-0.6 9,9" };
         foreach (string drag in drags)
@@ -131,7 +133,7 @@ public class EditorTests
         Assert.True(shown.Contains("\nEscMenu ") && !shown.Contains("ItemPanel"));
         game.Do("release Escape", "press Escape", "frames 1", "click TileMenu ButtonClicked", "frames 1", "click Tile1 ButtonClicked", Game.Click(0.5f, 0.5f), Game.Item(27, 2, 0.5f), Game.Item(34, 4, 1));
         shown = game.Do("click LevelEditorManager ClearEditor", "frames 1", "show");
-        Assert.Contains("Ground tag=Untagged layer=0 pos=(0.00, 0.00, 0.00) tiles=0", shown);
+        Assert.Contains("Ground tag=Untagged layer=6 pos=(0.00, 0.00, 0.00) tiles=0", shown);
         Assert.DoesNotContain("(Clone) tag=Player", shown);
         Assert.DoesNotContain("Door(Clone)", shown);
     }

@@ -9,7 +9,7 @@ public class GameTests
     {
         Game game = new Game();
         string shown = game.Do("click StartMenu NewGame", "frames 2", "show");
-        Assert.Contains("Ground tag=Untagged layer=0 pos=(0.00, 0.00, 0.00) tiles=14", shown);
+        Assert.Contains("Ground tag=Untagged layer=6 pos=(0.00, 0.00, 0.00) tiles=14", shown);
         Assert.Contains("Brain/Prisoner(Clone) tag=Player layer=6 pos=(-2.00, 0.50, 0.00)", shown);
         Assert.Contains("Brain/Player(Clone) tag=Player layer=6", shown);
         Assert.Contains("BackgroundSprite tag=Untagged layer=0 pos=(0.00, 0.00, 0.00) sprite=Background0", shown);
@@ -36,10 +36,9 @@ public class GameTests
     }
 
     [Fact]
-    public void TheActivePlayerRunsBothWaysJumpsFromGroundAndCutsTheJump()
+    public void TheActivePlayerRunsBothWaysJumpsFromGrassTilesAndCutsTheJump()
     {
-        Game game = new Game(false);
-        game.Level("L", "0:0,0.5 1:-3,0.5 7:0,-1", "\"doorsOpen\":[false]");
+        Game game = new Game();
         game.Do("click StartMenu NewGame", "frames 3", "press Jump", "frames 1");
         Rigidbody2D body = Game.Get<Rigidbody2D>("Brain/Player(Clone)");
         Assert.Equal(12, body.velocity.y, 3);

@@ -57,11 +57,11 @@ public class PuzzleTests
     }
 
     [Fact]
-    public void ALaserTurnsToItsAimAndStopsAtWhatItHitsOrRunsItsWholeLength()
+    public void ALaserTurnsToItsAimAndStopsAtWhatItHitsAGrassTileOrRunsItsWholeLength()
     {
         Game game = new Game(false);
-        game.Level("L", "0:6,0.5 9:0,0.5 9:10,5 3:19.2,0.5 9:12,0.5 7:19,-1 7:20,-1 7:21,-1",
-            "\"laserAimPoints\":[{\"x\":3,\"y\":0.5},{\"x\":10,\"y\":8},{\"x\":15,\"y\":0.5}],\"doorsOpen\":[false,false,false]");
+        game.Level("L", "0:6,0.5 9:0,0.5 9:10,5 3:19.2,0.5 9:12,0.5 9:-6,2",
+            "\"laserAimPoints\":[{\"x\":3,\"y\":0.5},{\"x\":10,\"y\":8},{\"x\":15,\"y\":0.5},{\"x\":-2,\"y\":-1}]", "-4,-1 -3,-1 18,-1 19,-1 20,-1");
         game.Do("click StartMenu NewGame", "frames 25");
         LineRenderer[] lines = System.Array.ConvertAll(GameObject.FindGameObjectsWithTag("Item"), g => g.GetComponentInChildren<LineRenderer>());
         Assert.Equal(lines[0].positions[0], lines[0].positions[1]);
@@ -73,26 +73,28 @@ public class PuzzleTests
         Assert.Equal(0.5f, lines[0].positions[1].y, 2);
         Assert.Equal(105.3f, lines[1].positions[1].y, 2);
         Assert.Equal(Game.Get<Transform>("Cop(Clone)").position.x - 0.4f, lines[2].positions[1].x, 2);
+        Assert.Equal("(-3.33, 0.00, 0.00)", lines[3].positions[1].ToString());
         Assert.Equal("Dead", Game.Get<Animator>("Brain/Player(Clone)").lastTrigger);
     }
 
     [Fact]
-    public void ACopTurnsAtTheEndOfItsGroundAndAtAWallAndStandsStillInTheEditor()
+    public void ACopWalksOnGrassTilesTurnsAtTheirEndAndAtAWallAndStandsStillInTheEditor()
     {
         Game game = new Game(false);
-        game.Level("L", "0:-10,0.5 3:0,0.5 7:0,-1 3:10,0.5 7:9,-1 7:10,-1 7:11,-1 7:11.5,1", "\"doorsOpen\":[false,false,false,false,false]");
+        game.Level("L", "0:-10,0.5 3:0,0.5 3:10,0.5 7:11.5,1", "\"doorsOpen\":[false]", "-1,-1 0,-1 1,-1 9,-1 10,-1 11,-1 12,-1");
         game.Do("click StartMenu NewGame", "frames 3");
         Transform[] cops = System.Array.ConvertAll(GameObject.FindGameObjectsWithTag("Trap"), g => g.transform);
-        float first = 0, second = 0;
-        for (int frame = 0; frame < 60; frame++)
+        float first = 0, second = 0, furthest = 0;
+        for (int frame = 0; frame < 90; frame++)
         {
             game.Do("frames 1");
             first = Mathf.Min(first, cops[0].localScale.x);
             second = Mathf.Min(second, cops[1].localScale.x);
-            Assert.InRange(cops[0].position.x, -0.2f, 0.2f);
-            Assert.InRange(cops[1].position.x, 8.7f, 10.7f);
+            furthest = System.Math.Max(furthest, cops[0].position.x);
+            Assert.InRange(cops[0].position.x, -0.8f, 1.8f);
+            Assert.InRange(cops[1].position.x, 9.3f, 10.7f);
         }
-        Assert.Equal(-1, first);
+        Assert.True(furthest > 1.5f && first == -1);
         Assert.Equal(-1, second);
         game.Do("press Escape", "frames 1", "release Escape", "click EscMenu goToLevelEditor", "frames 1", Game.Item(30, 0, 0), "frames 20");
         Assert.Equal(0, Game.Get<Transform>("Cop(Clone)").position.x);

@@ -38,7 +38,7 @@ public class SaveLoadTests
         Game game = EditorTests.Editor();
         game.Level("L", "4:0,0.5 7:3,1 9:6,0 0:8,0.5 8:1,0.25", "\"texte\":[\"Hi\"],\"connections\":[1],\"doorsOpen\":[true],\"laserAimPoints\":[{\"x\":7,\"y\":2}],\"backgroundId\":1", "0,-1 1,-1");
         string shown = game.Do(Game.Item(29, -5, 0), "click LevelEditorManager LoadLevel", Path.Combine(game.levels, "L"), "frames 1", "show");
-        Assert.Contains("Ground tag=Untagged layer=0 pos=(0.00, 0.00, 0.00) tiles=2", shown);
+        Assert.Contains("Ground tag=Untagged layer=6 pos=(0.00, 0.00, 0.00) tiles=2", shown);
         Assert.DoesNotContain("Spikes(Clone)", shown);
         Assert.Contains("Narrator(Clone)/NarratorImage(Clone) tag=ItemImage layer=0 pos=(0.00, 0.50, 0.00) sprite=Narrator", shown);
         Assert.Equal("Hi", Game.Get<Narrator>("Narrator(Clone)").text);
@@ -79,8 +79,8 @@ public class SaveLoadTests
             "press Mouse0", "frames 1", Game.At(1.5f, -0.5f), "frames 1", Game.At(2.5f, -0.5f), "frames 1", "release Mouse0", Game.Item(28, 0, 0.5f), Game.Item(32, 2, 0.5f),
             "click LevelEditorManager SaveLevel", dir, "show");
         string played = game.Do("press Escape", "frames 1", "click EscMenu toStartMenu", "frames 1", "click StartMenu NewGame", "frames 3", "show");
-        Assert.Contains("Ground tag=Untagged layer=0 pos=(0.00, 0.00, 0.00) tiles=3", built);
-        Assert.Contains("Ground tag=Untagged layer=0 pos=(0.00, 0.00, 0.00) tiles=3", played);
+        Assert.Contains("Ground tag=Untagged layer=6 pos=(0.00, 0.00, 0.00) tiles=3", built);
+        Assert.Contains("Ground tag=Untagged layer=6 pos=(0.00, 0.00, 0.00) tiles=3", played);
         Assert.Contains("Brain/Prisoner(Clone) tag=Player layer=8 pos=(0.00, 0.50, 0.00)", played);
         Assert.Contains("Trashcan(Clone) tag=Trashcan layer=0 pos=(2.00, 0.50, 0.00) sprite=Trashcan", played);
     }

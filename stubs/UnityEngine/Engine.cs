@@ -201,7 +201,7 @@ namespace UnityEngine
             }
             Vector3 point = camera.ScreenToWorldPoint(Input.mousePosition);
             Collider2D over = null;
-            foreach (Collider2D c in Physics2D.Colliders())
+            foreach (Collider2D c in Physics2D.Colliders(-1, false))
             {
                 if (Physics2D.Contains(c.bounds, point) && (over == null || c.transform.position.z < over.transform.position.z))
                 {

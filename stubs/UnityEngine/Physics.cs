@@ -47,9 +47,15 @@ namespace UnityEngine
             }
         }
 
+        // the boxes the queries test: this collider's own box
+        internal virtual IEnumerable<Bounds> Boxes()
+        {
+            yield return bounds;
+        }
+
         public bool IsTouchingLayers(int layerMask)
         {
-            return Physics2D.Colliders(layerMask).Any(c => !Physics2D.Related(c, this) && Physics2D.Overlap(c.bounds, bounds));
+            return Physics2D.Colliders(layerMask).Any(c => !Physics2D.Related(c, this) && c.Boxes().Any(b => Physics2D.Overlap(b, bounds)));
         }
     }
 
@@ -83,13 +89,12 @@ namespace UnityEngine
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = -1)
         {
-            return Colliders(layerMask).Where(c =>
+            return Colliders(layerMask).Where(c => c.Boxes().Any(b =>
             {
-                Bounds b = c.bounds;
                 float dx = point.x - System.Math.Clamp(point.x, b.min.x, b.max.x);
                 float dy = point.y - System.Math.Clamp(point.y, b.min.y, b.max.y);
                 return dx * dx + dy * dy <= radius * radius;
-            }).ToArray();
+            })).ToArray();
         }
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
@@ -102,7 +107,8 @@ namespace UnityEngine
             return Cast(origin, size, direction, distance, layerMask).FirstOrDefault();
         }
 
-        // hits of a box of the given size moved from origin along direction, nearest first; one that starts inside hits at 0
+        // hits of a box of the given size moved from origin along direction, one per collider at its nearest box,
+        // nearest first; one that starts inside hits at 0
         static IEnumerable<RaycastHit2D> Cast(Vector2 origin, Vector2 size, Vector2 direction, float distance, int layerMask)
         {
             float len = Vector2.Distance(direction, Vector2.zero);
@@ -110,12 +116,19 @@ namespace UnityEngine
             List<RaycastHit2D> hits = new List<RaycastHit2D>();
             foreach (Collider2D c in Colliders(layerMask))
             {
-                Bounds b = c.bounds;
-                float t0 = 0, t1 = distance;
-                if (Slab(origin.x, d.x, b.min.x - size.x / 2, b.max.x + size.x / 2, ref t0, ref t1)
-                    && Slab(origin.y, d.y, b.min.y - size.y / 2, b.max.y + size.y / 2, ref t0, ref t1))
+                float nearest = float.MaxValue;
+                foreach (Bounds b in c.Boxes())
                 {
-                    hits.Add(new RaycastHit2D { collider = c, point = origin + d * t0, distance = t0 });
+                    float t0 = 0, t1 = distance;
+                    if (Slab(origin.x, d.x, b.min.x - size.x / 2, b.max.x + size.x / 2, ref t0, ref t1)
+                        && Slab(origin.y, d.y, b.min.y - size.y / 2, b.max.y + size.y / 2, ref t0, ref t1))
+                    {
+                        nearest = System.Math.Min(nearest, t0);
+                    }
+                }
+                if (nearest < float.MaxValue)
+                {
+                    hits.Add(new RaycastHit2D { collider = c, point = origin + d * nearest, distance = nearest });
                 }
             }
             return hits.OrderBy(h => h.distance);
@@ -133,10 +146,11 @@ namespace UnityEngine
             return t0 <= t1;
         }
 
-        internal static IEnumerable<Collider2D> Colliders(int layerMask = -1)
+        // enabled colliders on active objects in the mask; tile cells only where cells is true (not for mouse or trigger messages)
+        internal static IEnumerable<Collider2D> Colliders(int layerMask = -1, bool cells = true)
         {
             return Engine.Objects(true).Where(g => (layerMask & (1 << g.layer)) != 0)
-                .SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled);
+                .SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled && (cells || !(c is Tilemaps.TilemapCollider2D)));
         }
 
         internal static bool Overlap(Bounds a, Bounds b)
@@ -170,7 +184,7 @@ namespace UnityEngine
                     rb.transform.position += (Vector3)(rb.velocity * Time.fixedDeltaTime);
                 }
             }
-            List<Collider2D> all = Colliders().ToList();
+            List<Collider2D> all = Colliders(-1, false).ToList();
             HashSet<Collider2D> withBody = all.Where(c => c.GetComponentInParent<Rigidbody2D>() != null).ToHashSet();
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)

@@ -25,7 +25,7 @@ namespace UnityEngine.Tilemaps
     {
     }
 
-    // cells of size 1 to tiles; no colliders, nothing drawn
+    // cells of size 1 to tiles; nothing drawn
     public class Tilemap : Component
     {
         internal readonly Dictionary<Vector3Int, TileBase> cells = new Dictionary<Vector3Int, TileBase>();
@@ -71,6 +71,16 @@ namespace UnityEngine.Tilemaps
         public void ClearAllTiles()
         {
             cells.Clear();
+        }
+    }
+
+    // each cell of the tilemap beside it is a 1x1 box for the physics queries
+    public class TilemapCollider2D : Collider2D
+    {
+        internal override IEnumerable<Bounds> Boxes()
+        {
+            Vector3 p = transform.position;
+            return GetComponent<Tilemap>().cells.Keys.Select(c => new Bounds(p + new Vector3(c.x + 0.5f, c.y + 0.5f, 0), new Vector3(1, 1, 0)));
         }
     }
 }
