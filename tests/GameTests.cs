@@ -107,7 +107,7 @@ public class GameTests
     {
         Game game = new Game(false);
         game.Level("L", "0:0,0.5 1:-3,0.5 0:-6,0.5 2:8,0.5");
-        game.Do("click StartMenu NewGame", "frames 3", "axis Horizontal 1", "frames 45", "axis Horizontal 0");
+        Assert.DoesNotContain("Exception", game.Do("click StartMenu NewGame", "frames 3", "axis Horizontal 1", "frames 45", "axis Horizontal 0"));
         Transform second = GameObject.Find("Prisoner(Clone)").transform, third = GameObject.FindGameObjectsWithTag("Player")[2].transform;
         Assert.True(second.position.x > -1 && third.position.x > -3);
         game.Do("frames 61");

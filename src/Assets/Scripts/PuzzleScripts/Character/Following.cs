@@ -120,6 +120,10 @@ public class Following : MonoBehaviour
         {
             deletePoints();
         }
+        if (position.Count < 2)     // ein Punkt allein ist noch kein Weg
+        {
+            return;
+        }
 
 
 
@@ -170,6 +174,10 @@ public class Following : MonoBehaviour
             {
                 deletePoints();
             }
+        }
+        if (position.Count < 2)
+        {
+            return;
         }
 
         rb.gravityScale = 1;
