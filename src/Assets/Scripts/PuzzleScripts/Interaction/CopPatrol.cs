@@ -48,6 +48,7 @@ public class CopPatrol : MonoBehaviour
             if (flip || coll.IsTouchingLayers(groundLayer))
             {
                 Flip();
+                flip = false;
             }
             if (mustPatrol)
             {
