@@ -15,17 +15,17 @@ public class SaveLoadTests
         Game game = EditorTests.Editor();
         string dir = Directory.CreateDirectory(Path.Combine(game.levels, "Saved")).FullName;
         game.Do("click TileMenu ButtonClicked", "frames 1", "click Tile1 ButtonClicked", Game.Click(0.5f, -0.5f), Game.Item(31, 0, 0.5f), "type NarratorMenu Hi",
-            "click NarratorMenu narratorText", Game.Item(34, 3, 1), Game.Item(36, 6, 0), Game.Item(35, 1, 0.25f), "click Background1 changeBackground",
+            "click NarratorMenu narratorText", Game.Item(34, 3, 1), Game.Item(36, 6, 0), Game.Item(35, -2, 0.25f), Game.Item(35, 1, 0.25f), "click Background1 changeBackground",
             "click LevelEditorManager equipCursor", Drag(1, 0.75f, 3, 2.2f), Game.Click(3, 1), Game.Click(3, 1), "click LevelEditorManager SaveLevel", dir,
             "click LevelEditorManager SaveLevel", dir + "/Missing");
         LayerData ground = JsonUtility.FromJson<LayerData>(File.ReadAllText(dir + "/Ebene1.json"));
         Assert.Equal(20, ground.layerID);
         Assert.Equal("1 (0, -1, 0)", ground.tiles[0] + " " + ground.poses[0]);
         LevelItems items = JsonUtility.FromJson<LevelItems>(File.ReadAllText(dir + "/Items.json"));
-        Assert.Equal(new[] { 4, 7, 9, 8 }, items.id);
+        Assert.Equal(new[] { 4, 7, 9, 8, 8 }, items.id);
         Assert.Equal("(3.00, 1.00, 0.00)", items.poses[1].ToString());
         Assert.Equal(new[] { "Hi" }, items.texte);
-        Assert.Equal(new[] { 1 }, items.connections);
+        Assert.Equal(new[] { 3, 1 }, items.connections);
         Assert.Equal("(6.00, 3.00)", items.laserAimPoints[0].ToString());
         Assert.Equal(new[] { true }, items.doorsOpen);
         Assert.Equal(1, items.backgroundId);

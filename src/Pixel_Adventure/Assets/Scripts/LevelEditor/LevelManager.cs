@@ -187,6 +187,7 @@ public class LevelManager : MonoBehaviour
             }
             if (data.gameObject.tag == "Button")
             {
+                _items.connections[buttonCounter] = _allItems.IndexOf(data); // ohne Kabel zeigt der Knopf auf sich selbst
                 if (data.gameObject.transform.Find("connection").GetComponentInChildren<SpawnWire>().connections.Count > 0)
                 {
                     GameObject _connection = data.gameObject.transform.Find("connection").GetComponentInChildren<SpawnWire>().connections[0];
@@ -197,8 +198,8 @@ public class LevelManager : MonoBehaviour
                     int _index = _allItems.IndexOf(_connection);
                     Debug.Log("index: " + _index);
                     _items.connections[buttonCounter] = _index;
-                    buttonCounter++;
                 }
+                buttonCounter++;
             }
             if (data.gameObject.name.Contains("Laser"))
             {
