@@ -97,7 +97,7 @@ public class SpawnWire : MonoBehaviour
         {
             if (_connection.gameObject.name.Contains("Laser"))
             {
-                _connection.transform.parent.GetComponentInParent<Laser>().powered = false;
+                _connection.GetComponent<Laser>().powered = false;
             }
             if (_connection.gameObject.name.Contains("Door"))
             {
