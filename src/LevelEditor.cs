@@ -81,7 +81,10 @@ public class LevelEditor : MonoBehaviour
                     if (Input.GetMouseButton(0) && itemButtons[currentButtonPressed].tileplacement) //check if left click and tile is selected
                     {
                         PlaceTile(point);                       //places tile
-                        temp = currentTilemap.GetTile(point);   //temp is 'tile beneath' the cusor and ensures that it is always the same
+                        if (currentTilemap == defaultTilemap)   //a tile on its own layer is not beneath the indicator
+                        {
+                            temp = currentTilemap.GetTile(point);   //temp is 'tile beneath' the cusor and ensures that it is always the same
+                        }
 
                     }
                     if (Input.GetMouseButtonDown(0) && !itemButtons[currentButtonPressed].tileplacement)    //check if left click and item is selected

@@ -22,7 +22,7 @@ public class EditorTests
     {
         Game game = Editor();
         game.Do("click TileMenu ButtonClicked", "frames 1", "click Tile2 ButtonClicked", Game.Click(0.5f, 0.5f), "click TileMenu ButtonClicked", "click Tile1 ButtonClicked", Game.Click(0.5f, 0.5f), Game.At(3.5f, 3.5f), "frames 1");
-        Assert.Equal("Grass Bush Grass", Tile("Ground", 0, 0) + " " + Tile("Foreground", 0, 0) + " " + Tile("Cursor", 3, 3));
+        Assert.Equal("Grass Bush Grass", Tile("Ground", 0, 0) + " " + Tile("Foreground", 0, 0) + " " + Tile("Cursor", 3, 3) + Tile("Cursor", 0, 0));
         game.Do(Game.Click(0.5f, 0.5f, 1));
         Assert.Equal("", Tile("Ground", 0, 0) + Tile("Foreground", 0, 0));
         game.Do("click LevelEditorManager startHover", Game.Click(1.5f, 0.5f), "click LevelEditorManager endHover", "press Escape", "frames 1", Game.Click(2.5f, 0.5f));
