@@ -55,6 +55,10 @@ public class WaypointFollower : MonoBehaviour
 
     private void OnTriggerExit2D(Collider2D other)
     {
+        if (other.gameObject != WhosMovin)
+        {
+            return;
+        }
         MoveWith = false;
         WhosMovin = null;
     }

@@ -113,7 +113,7 @@ public class PuzzleTests
     public void APlatformGoesToItsWaypointsInTurnCarryingAPlayerAndStopsWithOnlyOne()
     {
         Game game = new Game(false);
-        game.Level("L", "0:-5,0.5 1:0,0.6 10:0,0 10:0,-10");
+        game.Level("L", "0:-5,0.5 1:0,0.6 10:0,0 10:0,-10 5:0,-0.6");
         game.Do("click StartMenu NewGame", "frames 1");
         WaypointFollower[] platforms = System.Array.ConvertAll(GameObject.FindGameObjectsWithTag("Item"), g => g.GetComponentInChildren<WaypointFollower>());
         platforms[1].waypoints.RemoveAt(1);
