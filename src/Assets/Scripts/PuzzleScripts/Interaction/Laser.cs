@@ -14,6 +14,7 @@ public class Laser : MonoBehaviour
     public float rotationModifyer;
     public GameObject aimPoint;
     private bool started = false;
+    private GameObject copInBeam;   // der Cop, den der Strahl schon umgedreht hat
 
     private void rotateLaser()
     {
@@ -25,6 +26,8 @@ public class Laser : MonoBehaviour
 
     private void shootLaser()
     {
+        GameObject lastCop = copInBeam;
+        copInBeam = null;
         if (Physics2D.RaycastAll(transform.position, transform.up, rayDistance).Length > 1 || !aimPoint.activeInHierarchy)
         {
             foreach (RaycastHit2D hit in Physics2D.RaycastAll(transform.position, transform.up, rayDistance))
@@ -43,7 +46,11 @@ public class Laser : MonoBehaviour
                     }
                     if(hit.transform.gameObject.name.Contains("Cop"))
                     {
-                        hit.transform.gameObject.GetComponent<CopPatrol>().Flip();
+                        copInBeam = hit.transform.gameObject;
+                        if (copInBeam != lastCop)
+                        {
+                            hit.transform.gameObject.GetComponent<CopPatrol>().Flip();
+                        }
                     }
                     break;
                 }
