@@ -70,6 +70,11 @@ public class PuzzleTests
         game.Do("frames 1");
         Assert.Equal(-100, speed);
         Assert.Equal(speed, Game.Get<CopPatrol>("Cop(Clone)").walkingspeed);
+        lines[2].GetComponent<Laser>().powered = true;
+        game.Do("frames 1");
+        lines[2].GetComponent<Laser>().powered = false;
+        game.Do("frames 1");
+        Assert.Equal(-speed, Game.Get<CopPatrol>("Cop(Clone)").walkingspeed);
         Assert.Equal(5.6f, lines[0].positions[1].x, 2);
         Assert.Equal(0.5f, lines[0].positions[1].y, 2);
         Assert.Equal(105.3f, lines[1].positions[1].y, 2);

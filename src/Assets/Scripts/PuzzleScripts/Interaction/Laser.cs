@@ -88,6 +88,7 @@ public class Laser : MonoBehaviour
             }
             else
             {
+                copInBeam = null;
                 drawRay(laserFirePoint.position, laserFirePoint.position);
             }
         }
