@@ -165,49 +165,49 @@ public class LevelLoader : MonoBehaviour
         {
             try
             {
-                GameObject y = Instantiate(itemPrefabList[items.id[i]], 
+                GameObject itemObject = Instantiate(itemPrefabList[items.id[i]], 
                     new Vector3(items.poses[i].x, items.poses[i].y, items.poses[i].z), 
                     Quaternion.identity);
 
-                allItems.Add(y);
+                allItems.Add(itemObject);
 
-                if (y.gameObject.tag == "Player")
+                if (itemObject.gameObject.tag == "Player")
                 {
-                    y.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Dynamic;
-                    y.transform.parent = GameObject.FindWithTag("Brain").transform;
+                    itemObject.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Dynamic;
+                    itemObject.transform.parent = GameObject.FindWithTag("Brain").transform;
 
                 }
 
-                if (y.gameObject.tag == "Narrator")
+                if (itemObject.gameObject.tag == "Narrator")
                 {
-                    y.GetComponent<Narrator>().text = items.texte[currentNarratorIndex];
+                    itemObject.GetComponent<Narrator>().text = items.texte[currentNarratorIndex];
                     currentNarratorIndex++;
                 }
 
-                if(y.gameObject.tag == "Button")
+                if(itemObject.gameObject.tag == "Button")
                 {
                     GameObject follower = allItems[items.connections[connectionIndex]];
                     if (follower.name.Contains("Laser"))
                     {
-                        y.gameObject.transform.Find("connection").GetComponentInChildren<SpawnWire>().connections.Add(follower.transform.Find("Laser").gameObject);
+                        itemObject.gameObject.transform.Find("connection").GetComponentInChildren<SpawnWire>().connections.Add(follower.transform.Find("Laser").gameObject);
                     }
 
                     else if (follower.name.Contains("Door"))
                     {
-                        y.gameObject.transform.Find("connection").GetComponentInChildren<SpawnWire>().connections.Add(follower.gameObject);
+                        itemObject.gameObject.transform.Find("connection").GetComponentInChildren<SpawnWire>().connections.Add(follower.gameObject);
                     }
                     connectionIndex++;
                 }
 
-                if (y.gameObject.name.Contains("Laser"))
+                if (itemObject.gameObject.name.Contains("Laser"))
                 {
-                    y.gameObject.transform.Find("AimPoint").transform.position = new Vector3(items.laserAimPoints[laserAimPointIndex].x, items.laserAimPoints[laserAimPointIndex].y, 0);
+                    itemObject.gameObject.transform.Find("AimPoint").transform.position = new Vector3(items.laserAimPoints[laserAimPointIndex].x, items.laserAimPoints[laserAimPointIndex].y, 0);
                     laserAimPointIndex++;
                 }
 
-                if (y.gameObject.name.Contains("Door"))
+                if (itemObject.gameObject.name.Contains("Door"))
                 {
-                    y.gameObject.GetComponent<Door>().openOnStart = items.doorsOpen[doorIndex];
+                    itemObject.gameObject.GetComponent<Door>().openOnStart = items.doorsOpen[doorIndex];
                     doorIndex++;
                 }
 
